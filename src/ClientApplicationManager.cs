@@ -357,7 +357,8 @@ namespace Veldazo
       get
       {
         if (staffBranchDR != null) { return staffBranchDR.Company; }
-        if (databaseManagerDR != null) { return databaseManagerDR.DefaultCompany; }
+        var drDatabaseManager = DatabaseManagerDR;
+        if (drDatabaseManager != null) { return drDatabaseManager.DefaultCompany; }
         return 0;
       }
     }
@@ -586,7 +587,7 @@ namespace Veldazo
       if (DoesUserContainSecurityRole(securityRoleCode)) { return; }
       var globalService = Instance.Factory.GetCommonService();
       var result =
-        globalService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE securityRoleCode = '" +
+        globalService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE Code = '" +
                                         HelperString.SqlSafe(securityRoleCode) + "' ");
       var dtSecurityRole = result.Tables[0];
       var drSecurityRole = new SecurityRoleDR(dtSecurityRole.Rows[0]);
@@ -802,11 +803,13 @@ namespace Veldazo
       readOnlyForeColour = Color.FromArgb(userDR.BorderForeColour);
       readOnlyBackColour = Color.FromArgb(userDR.BorderBackColour);
 
-      // Clearing the branch tables makes the lazy getters reload them for the new staff member.
+      // Clearing the staff, branch and role data makes the lazy getters reload them for the new user.
       staffDataSet = null;
       staffDR = null;
+      staffBranchDR = null;
       staffInputBranchDT = null;
       staffReportingBranchDT = null;
+      authorisedSecurityRoleDT = null;
 
       if (userDR.Staff != 0)
       {
