@@ -26,6 +26,22 @@ namespace Veldazo.Tests
       return Assert.Throws<Exception>(action).Message;
     }
 
+    /// <summary>
+    /// The refusal while an update is in force in the main database; undo then puts the row back.
+    /// </summary>
+    private static string RefusalWhile(string update, string undo, Action action)
+    {
+      DatabaseFixture.Execute(update, DatabaseFixture.MainDatabase);
+      try
+      {
+        return Refusal(action);
+      }
+      finally
+      {
+        DatabaseFixture.Execute(undo, DatabaseFixture.MainDatabase);
+      }
+    }
+
     private static string CurrentDatabase(ServiceFactory factory)
     {
       return (string) factory.GetCommonService().GetDataTableFromSql("SELECT DATABASE()").Rows[0][0];
@@ -176,18 +192,9 @@ namespace Veldazo.Tests
       manager.LoginNationalStock();
       Assert.Equal(DatabaseFixture.NationalDatabase, CurrentDatabase(manager.NationalStockFactory));
       Assert.True(manager.IsPowerbaseAlriNia);
-
-      DatabaseFixture.Execute("UPDATE StockManager SET NationalStockDatabase = ''", DatabaseFixture.MainDatabase);
-      try
-      {
-        Assert.Equal("The national stock database has not been setup on the database manager",
-          Refusal(() => manager.LoginNationalStock()));
-      }
-      finally
-      {
-        DatabaseFixture.Execute("UPDATE StockManager SET NationalStockDatabase = '" + DatabaseFixture.NationalDatabase +
-          "'", DatabaseFixture.MainDatabase);
-      }
+      Assert.Equal("The national stock database has not been setup on the database manager",
+        RefusalWhile("UPDATE StockManager SET NationalStockDatabase = ''",
+          "UPDATE StockManager SET NationalStockDatabase = 'veldazo_national_test'", () => manager.LoginNationalStock()));
     }
 
     [Fact]
@@ -199,18 +206,9 @@ namespace Veldazo.Tests
       manager.WholesalerFactory = new ServiceFactory(DatabaseFixture.ServerConnection);
       manager.LoginSupplierService();
       Assert.Equal(DatabaseFixture.NationalDatabase, CurrentDatabase(manager.WholesalerFactory));
-
-      DatabaseFixture.Execute("UPDATE DatabaseManager SET WholesalerDatabase = NULL", DatabaseFixture.MainDatabase);
-      try
-      {
-        Assert.Equal("The supplier service database has not been setup on the database manager",
-          Refusal(() => manager.LoginSupplierService()));
-      }
-      finally
-      {
-        DatabaseFixture.Execute("UPDATE DatabaseManager SET WholesalerDatabase = '" + DatabaseFixture.NationalDatabase +
-          "'", DatabaseFixture.MainDatabase);
-      }
+      Assert.Equal("The supplier service database has not been setup on the database manager",
+        RefusalWhile("UPDATE DatabaseManager SET WholesalerDatabase = NULL",
+          "UPDATE DatabaseManager SET WholesalerDatabase = 'veldazo_national_test'", () => manager.LoginSupplierService()));
     }
 
     [Fact]
