@@ -252,8 +252,8 @@ namespace Veldazo
       {
         throw new Exception("The supplier service has not been setup on the database manager");
       }
-      var globalService = factory.GetCommonService();
-      var drDatabaseManager = globalService.GetDatabaseManagerDR();
+      var commonService = factory.GetCommonService();
+      var drDatabaseManager = commonService.GetDatabaseManagerDR();
       if (string.IsNullOrEmpty(drDatabaseManager.WholesalerWebSite))
       {
         throw new Exception("The supplier service has not been setup on the database manager");
@@ -375,9 +375,9 @@ namespace Veldazo
         // A user with no staff link (StaffOid 0) never queries and always gets null.
         if (staffInputBranchDT == null && StaffOid != 0)
         {
-          var globalService = Instance.factory.GetCommonService();
-          var dsGlobal = globalService.GetStaffDataSet(false, StaffOid, false, true, false);
-          staffInputBranchDT = dsGlobal.Tables["StaffInputBranch"];
+          var commonService = Instance.factory.GetCommonService();
+          var dsStaff = commonService.GetStaffDataSet(false, StaffOid, false, true, false);
+          staffInputBranchDT = dsStaff.Tables["StaffInputBranch"];
         }
         if (staffInputBranchDT == null || staffInputBranchDT.Rows.Count == 0) return null;
         return staffInputBranchDT;
@@ -412,9 +412,9 @@ namespace Veldazo
       {
         if (staffReportingBranchDT == null && StaffOid != 0)
         {
-          var globalService = Instance.factory.GetCommonService();
-          var dsGlobal = globalService.GetStaffDataSet(false, StaffOid, false, false, true);
-          staffReportingBranchDT = dsGlobal.Tables["StaffReportingBranch"];
+          var commonService = Instance.factory.GetCommonService();
+          var dsStaff = commonService.GetStaffDataSet(false, StaffOid, false, false, true);
+          staffReportingBranchDT = dsStaff.Tables["StaffReportingBranch"];
         }
         if (staffReportingBranchDT == null || staffReportingBranchDT.Rows.Count == 0) return null;
         return staffReportingBranchDT;
@@ -551,13 +551,13 @@ namespace Veldazo
     {
       string errorMessage;
       if (DoesUserContainSecurityRole(validSecurityRoleList, out errorMessage)) { return; }
-      var globalService = Instance.Factory.GetCommonService();
+      var commonService = Instance.Factory.GetCommonService();
       var securityRoleList = "";
       foreach (int securityRoleOid in validSecurityRoleList)
       {
         if (securityRoleOid != 0)
         {
-          var result = globalService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid = " + securityRoleOid);
+          var result = commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid = " + securityRoleOid);
           var dtSecurityRole = result.Tables[0];
           var drSecurityRole = new SecurityRoleDR(dtSecurityRole.Rows[0]);
           securityRoleList = HelperString.AddWithComma(securityRoleList, drSecurityRole.Description);
@@ -571,10 +571,10 @@ namespace Veldazo
     public void CheckUserContainsSecurityRole(int securityRoleOid)
     {
       if (DoesUserContainSecurityRole(securityRoleOid)) { return; }
-      var globalService = Instance.Factory.GetCommonService();
+      var commonService = Instance.Factory.GetCommonService();
       // The oid must exist in SecurityRole, or Rows[0] throws instead of the access restriction
       // message.
-      var result = globalService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid = " + securityRoleOid);
+      var result = commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid = " + securityRoleOid);
       var dtSecurityRole = result.Tables[0];
       var drSecurityRole = new SecurityRoleDR(dtSecurityRole.Rows[0]);
 
@@ -585,9 +585,9 @@ namespace Veldazo
     public void CheckUserContainsSecurityRole(string securityRoleCode)
     {
       if (DoesUserContainSecurityRole(securityRoleCode)) { return; }
-      var globalService = Instance.Factory.GetCommonService();
+      var commonService = Instance.Factory.GetCommonService();
       var result =
-        globalService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE Code = '" +
+        commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE Code = '" +
                                         HelperString.SqlSafe(securityRoleCode) + "' ");
       var dtSecurityRole = result.Tables[0];
       var drSecurityRole = new SecurityRoleDR(dtSecurityRole.Rows[0]);
@@ -737,8 +737,8 @@ namespace Veldazo
       this.databaseName = "";
       try
       {
-        var globalService = factory.GetLoginService();
-        ds = globalService.Login(userCode, password, serverName, serverUserID, serverPassword, databaseName);
+        var loginService = factory.GetLoginService();
+        ds = loginService.Login(userCode, password, serverName, serverUserID, serverPassword, databaseName);
         // The login service signals bad credentials by returning null rather than throwing.
         if (ds == null)
         {
@@ -765,8 +765,8 @@ namespace Veldazo
     {
       try
       {
-        var globalService = factory.GetCommonService();
-        var tmpDS = globalService.GetDataSetFromSql(sql);
+        var commonService = factory.GetCommonService();
+        var tmpDS = commonService.GetDataSetFromSql(sql);
         return (string) tmpDS.Tables[0].Rows[0][0];
       }
       catch
@@ -813,13 +813,13 @@ namespace Veldazo
 
       if (userDR.Staff != 0)
       {
-        var globalService = factory.GetCommonService();
-        staffDataSet = globalService.GetStaffDataSet(false, userDR.Staff, false, false, false);
+        var commonService = factory.GetCommonService();
+        staffDataSet = commonService.GetStaffDataSet(false, userDR.Staff, false, false, false);
         staffDR = new StaffDR(staffDataSet);
 
         if (staffDR.Branch != 0)
         {
-          var dsBranch = globalService.GetBranchDataSet(false, staffDR.Branch);
+          var dsBranch = commonService.GetBranchDataSet(false, staffDR.Branch);
           staffBranchDR = new BranchDR(dsBranch);
         }
       }
