@@ -145,7 +145,7 @@ namespace Veldazo
           var loginService = nationalStockFactory.GetLoginService();
           loginService.Login(drStockManager.NationalStockUserID, drStockManager.NationalStockPassword, "", "", "",
             drStockManager.NationalStockDatabase);
-          var commonService = Instance.NationalStockFactory.GetCommonService();
+          var commonService = nationalStockFactory.GetCommonService();
           var results = commonService.GetDataTableFromSql("SELECT * from [User] where Code = '" +
                                                           HelperString.SqlSafe(drStockManager.NationalStockUserID) +
                                                           "'");
@@ -182,7 +182,7 @@ namespace Veldazo
       get
       {
         if (transportSystemChecked) { return transportSystemActive; }
-        var transportService = Instance.Factory.GetTransportService();
+        var transportService = factory.GetTransportService();
         transportSystemActive = transportService.IsTransportManagerInDatabase();
         transportSystemChecked = true;
         return transportSystemActive;
@@ -196,7 +196,7 @@ namespace Veldazo
       get
       {
         if (advertisingSystemChecked) { return advertisingSystemActive; }
-        var advertisingService = Instance.Factory.GetAdvertisingService();
+        var advertisingService = factory.GetAdvertisingService();
         advertisingSystemActive = advertisingService.IsAdvertisingManagerInDatabase();
         advertisingSystemChecked = true;
         return advertisingSystemActive;
@@ -210,7 +210,7 @@ namespace Veldazo
       get
       {
         if (payrollSystemChecked) { return payrollSystemActive; }
-        var payrollService = Instance.Factory.GetPayrollService();
+        var payrollService = factory.GetPayrollService();
         payrollSystemActive = payrollService.IsPayManagerInDatabase();
         payrollSystemChecked = true;
         return payrollSystemActive;
@@ -375,7 +375,7 @@ namespace Veldazo
         // A user with no staff link (StaffOid 0) never queries and always gets null.
         if (staffInputBranchDT == null && StaffOid != 0)
         {
-          var commonService = Instance.factory.GetCommonService();
+          var commonService = factory.GetCommonService();
           var dsStaff = commonService.GetStaffDataSet(false, StaffOid, false, true, false);
           staffInputBranchDT = dsStaff.Tables["StaffInputBranch"];
         }
@@ -412,7 +412,7 @@ namespace Veldazo
       {
         if (staffReportingBranchDT == null && StaffOid != 0)
         {
-          var commonService = Instance.factory.GetCommonService();
+          var commonService = factory.GetCommonService();
           var dsStaff = commonService.GetStaffDataSet(false, StaffOid, false, false, true);
           staffReportingBranchDT = dsStaff.Tables["StaffReportingBranch"];
         }
@@ -448,7 +448,7 @@ namespace Veldazo
                    "	INNER JOIN SecurityGroupXSecurityRole on SecurityGroupXSecurityRole.SecurityGroup = UserXSecurityGroup.SecurityGroup  ";
             sql += "	where UserXSecurityGroup.[User]  = " + UserOid;
             sql += " ) ";
-            var commonService = Instance.factory.GetCommonService();
+            var commonService = factory.GetCommonService();
             authorisedSecurityRoleDT = commonService.GetDataTableFromSql(sql);
           }
           catch
@@ -473,7 +473,7 @@ namespace Veldazo
       {
         if (_payableManagerDR == null)
         {
-          var payableService = Instance.factory.GetPayableService();
+          var payableService = factory.GetPayableService();
           _payableManagerDR = payableService.GetPayableManagerDR();
         }
         return _payableManagerDR;
@@ -488,7 +488,7 @@ namespace Veldazo
       {
         if (_receivableManagerDR == null)
         {
-          var receivableService = Instance.factory.GetReceivableService();
+          var receivableService = factory.GetReceivableService();
           _receivableManagerDR = receivableService.GetReceivableManagerDR();
         }
         return _receivableManagerDR;
@@ -500,7 +500,7 @@ namespace Veldazo
       {
         if (databaseManagerDR == null)
         {
-          var commonService = Instance.factory.GetCommonService();
+          var commonService = factory.GetCommonService();
           databaseManagerDR = commonService.GetDatabaseManagerDR();
         }
         return databaseManagerDR;
@@ -551,7 +551,7 @@ namespace Veldazo
     {
       string errorMessage;
       if (DoesUserContainSecurityRole(validSecurityRoleList, out errorMessage)) { return; }
-      var commonService = Instance.Factory.GetCommonService();
+      var commonService = factory.GetCommonService();
       var securityRoleList = "";
       foreach (int securityRoleOid in validSecurityRoleList)
       {
@@ -571,7 +571,7 @@ namespace Veldazo
     public void CheckUserContainsSecurityRole(int securityRoleOid)
     {
       if (DoesUserContainSecurityRole(securityRoleOid)) { return; }
-      var commonService = Instance.Factory.GetCommonService();
+      var commonService = factory.GetCommonService();
       // The oid must exist in SecurityRole, or Rows[0] throws instead of the access restriction
       // message.
       var result = commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid = " + securityRoleOid);
@@ -585,7 +585,7 @@ namespace Veldazo
     public void CheckUserContainsSecurityRole(string securityRoleCode)
     {
       if (DoesUserContainSecurityRole(securityRoleCode)) { return; }
-      var commonService = Instance.Factory.GetCommonService();
+      var commonService = factory.GetCommonService();
       var result =
         commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE Code = '" +
                                         HelperString.SqlSafe(securityRoleCode) + "' ");
@@ -694,7 +694,7 @@ namespace Veldazo
           }
         }
 
-        var commonService = Instance.factory.GetCommonService();
+        var commonService = factory.GetCommonService();
         var result =
           commonService.GetDataSetFromSql("SELECT * FROM SecurityRole WHERE oid in ( " + securityRoleListOids + ")");
         var dtSecurityRole = result.Tables[0];
