@@ -146,19 +146,19 @@ namespace Veldazo
           loginService.Login(drStockManager.NationalStockUserID, drStockManager.NationalStockPassword, "", "", "",
             drStockManager.NationalStockDatabase);
           var commonService = nationalStockFactory.GetCommonService();
-          var results = commonService.GetDataTableFromSql("SELECT * from [User] where Code = '" +
-                                                          HelperString.SqlSafe(drStockManager.NationalStockUserID) +
-                                                          "'");
+          var dtUser = commonService.GetDataTableFromSql("SELECT * from [User] where Code = '" +
+                                                         HelperString.SqlSafe(drStockManager.NationalStockUserID) +
+                                                         "'");
           // True only when the national stock user row exists and that user holds the PBASECLIENT
           // role. A missing user or role gives false.
-          if (results.Rows.Count > 0)
+          if (dtUser.Rows.Count > 0)
           {
-            var oidUser = (int) results.Rows[0]["OID"];
+            var oidUser = (int) dtUser.Rows[0]["OID"];
             var sql = "SELECT SecurityRole.OID from [UserXSecurityRole] ";
             sql += " inner join SecurityRole on SecurityRole.Oid = UserXSecurityRole.SecurityRole ";
             sql += " WHERE UserXSecurityRole.[User] = " + oidUser + " AND SecurityRole.Code = 'PBASECLIENT' ";
-            var results2 = commonService.GetDataTableFromSql(sql);
-            if (results2.Rows.Count > 0)
+            var dtUserRole = commonService.GetDataTableFromSql(sql);
+            if (dtUserRole.Rows.Count > 0)
             {
               powerbaseAlriNia = true;
             }
@@ -731,7 +731,7 @@ namespace Veldazo
     public DataSet Login(string userCode, string password, string serverName, string serverUserID, string serverPassword,
       string databaseName)
     {
-      var ds = (DataSet) null;
+      DataSet ds = null;
       // Cleared first so a failed login leaves DatabaseName empty. ServerName keeps its previous
       // value on failure.
       this.databaseName = "";
@@ -766,8 +766,8 @@ namespace Veldazo
       try
       {
         var commonService = factory.GetCommonService();
-        var tmpDS = commonService.GetDataSetFromSql(sql);
-        return (string) tmpDS.Tables[0].Rows[0][0];
+        var ds = commonService.GetDataSetFromSql(sql);
+        return (string) ds.Tables[0].Rows[0][0];
       }
       catch
       {
@@ -830,9 +830,9 @@ namespace Veldazo
       accountOid = 0;
       var dt = userDataSet.Tables["UserXAccount"];
       accountOidList = new List<int>();
-      foreach (DataRow tmpDR in dt.Rows)
+      foreach (DataRow dr in dt.Rows)
       {
-        var drUserAccount = new UserXAccountDR(tmpDR);
+        var drUserAccount = new UserXAccountDR(dr);
         accountOid = drUserAccount.Account;
         accountOidList.Add(accountOid);
       }
